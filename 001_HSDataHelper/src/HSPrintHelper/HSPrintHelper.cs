@@ -139,6 +139,9 @@ namespace HSDataHelper.HSPrintHelper
         public String GetPrintXmlFromConfigXml(String configXml)
         {
             String printXml = string.Empty;
+            // Get localized resouces
+            resMgr = new ResourceManager("HSDataHelper.Properties.Resources", Assembly.GetExecutingAssembly());
+
             // Convert the string data to object
             try
             {
