@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using ReportWorkerHS;
@@ -65,20 +63,9 @@ namespace HSPrintTests
         [Fact]
         public void PrintToTraceWritesATraceLine()
         {
-            var written = new StringWriter();
-            var listener = new TextWriterTraceListener(written);
-            Trace.Listeners.Add(listener);
-            try
-            {
-                gate.PrintToTrace("Entering PrintMethod");
-                Trace.Flush();
-            }
-            finally
-            {
-                Trace.Listeners.Remove(listener);
-            }
+            string[] lines = Samples.TraceOf(() => gate.PrintToTrace("Entering PrintMethod"));
 
-            Assert.Matches(@"^TRACE .+ ::::: Entering PrintMethod\r?\n$", written.ToString());
+            Assert.Matches(@"^TRACE .+ ::::: Entering PrintMethod$", Assert.Single(lines));
         }
     }
 }

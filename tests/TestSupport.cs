@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -41,6 +42,26 @@ namespace HSPrintTests
                 document.Root.XPathSelectElement(change.Path).Value = change.Value;
             }
             return document.ToString();
+        }
+
+        /// <summary>
+        /// The lines that the action writes to System.Diagnostics.Trace.
+        /// </summary>
+        internal static string[] TraceOf(Action action)
+        {
+            var written = new StringWriter();
+            var listener = new TextWriterTraceListener(written);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                action();
+                Trace.Flush();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            return written.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
