@@ -91,13 +91,15 @@ namespace HSPrintTests
         [Fact]
         public void NoTemplateDirectoryGivesAnEmptyReport()
         {
+            // Samples is used first, so that the tests' registry folder is the one opened.
+            string method = Samples.Example("method.xml");
             using (RegistryKey instruments = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\VendorName\Instruments", true))
             {
                 instruments.DeleteValue("HTMLDirectory");
             }
             try
             {
-                Assert.Equal(string.Empty, gate.GetPrintableMethod(Samples.Example("method.xml")));
+                Assert.Equal(string.Empty, gate.GetPrintableMethod(method));
             }
             finally
             {
