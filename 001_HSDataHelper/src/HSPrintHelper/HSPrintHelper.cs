@@ -194,7 +194,7 @@ namespace HSDataHelper.HSPrintHelper
                 if (!String.IsNullOrEmpty(xmlData))
                 {
                     //Deserialize it
-                    XmlSerializer ser = XmlSerializer.FromTypes(new Type[] { typeof(HSConfigurationReport) })[0];
+                    XmlSerializer ser = new XmlSerializer(typeof(HSConfigurationReport));
                     StringReader sr = new StringReader(xmlData);
                     result = ser.Deserialize(sr) as HSConfigurationReport;
                 }
@@ -222,7 +222,7 @@ namespace HSDataHelper.HSPrintHelper
                 if (!String.IsNullOrEmpty(xmlData))
                 {
                     //Deserialize it
-                    XmlSerializer ser = XmlSerializer.FromTypes(new Type[] { typeof(HSPostRunReport) })[0];
+                    XmlSerializer ser = new XmlSerializer(typeof(HSPostRunReport));
                     StringReader sr = new StringReader(xmlData);
                     result = ser.Deserialize(sr) as HSPostRunReport;
                 }
@@ -251,7 +251,7 @@ namespace HSDataHelper.HSPrintHelper
                 if (!String.IsNullOrEmpty(xmlData))
                 {
                     //Deserialize it
-                    XmlSerializer ser = XmlSerializer.FromTypes(new Type[] { typeof(HSMethod) })[0];
+                    XmlSerializer ser = new XmlSerializer(typeof(HSMethod));
                     StringReader sr = new StringReader(xmlData);
                     result = ser.Deserialize(sr) as HSMethod;
                 }
