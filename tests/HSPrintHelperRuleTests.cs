@@ -40,7 +40,7 @@ namespace HSPrintTests
 
         [Theory]
         [InlineData("1", "psi", "psi")]
-        [InlineData("0", null, "kPa")]
+        [InlineData("0", null, "psi")]
         public void PressureUnitShowsOnlyWithHighPressureInjectAndSetsThePneumaticsUnits(string highPressure, string shown, string units)
         {
             string printed = gate.GetPrintableMethod(Samples.Example("method.xml",

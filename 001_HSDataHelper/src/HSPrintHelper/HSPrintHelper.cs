@@ -803,6 +803,9 @@ namespace HSDataHelper.HSPrintHelper
 
             if (ds != null)
             {
+                // GetColumnUnits reads PressureUnits later in PopulatePneumatics, so PopulateConfig
+                // must run before PopulatePneumatics. It is set whether or not the unit is shown.
+                PressureUnits = Configuration.PressureUnit;
 
                 XElement fld1 = ds.Elements("Field").
                    FirstOrDefault(el2 => el2.Attribute("id") != null && el2.Attribute("id").Value == "CarrierGas");
@@ -828,12 +831,6 @@ namespace HSDataHelper.HSPrintHelper
                     if (Options == null || Options.HighPressureInjectStatus != 0)
                     {
                         fld1.SetValue(Support.ConvertkPaPsi(Configuration.PressureUnit));
-                        // This is the only place PressureUnits is set, and GetColumnUnits reads it
-                        // later in PopulatePneumatics. PopulateConfig must therefore run before
-                        // PopulatePneumatics. When the field is removed, or the template has no
-                        // PressureUnit field, PressureUnits keeps its earlier value. On a new
-                        // instance that value is 0, which gives kPa.
-                        PressureUnits = Configuration.PressureUnit;
                     }
                     else {
                         fld1.Remove();
