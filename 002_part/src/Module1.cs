@@ -1911,14 +1911,14 @@ internal partial class Module1
 						catch (System.OutOfMemoryException)
 						{
 							// If the large growth fails, it retries with room for only 2 more
-							// entries (8 bytes), yet the recorded capacity rises by 4.
+							// entries (8 bytes), and the recorded capacity rises by 2.
 							System.IntPtr newSize = new System.IntPtr((int)(*__pexit_list_size * 4u + 8u));
 							System.IntPtr newBlock = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(new System.IntPtr(begin), newSize);
 							// The end pointer is rebased from its offset in the old block, because
 							// ReAllocHGlobal may move the block.
 							end = (delegate*<void>*)((byte*)newBlock.ToPointer() + ((byte*)end - (byte*)begin));
 							begin = (delegate*<void>*)newBlock.ToPointer();
-							*__pexit_list_size += 4u;
+							*__pexit_list_size += 2u;
 						}
 					}
 					*end = func;
