@@ -10,7 +10,7 @@ namespace ATL
 	{
 	}
 
-	internal struct ap
+	internal struct CComCritSecLock
 	{
 	}
 
@@ -26,18 +26,18 @@ namespace ATL
 	{
 	}
 
-	internal struct ar
+	internal struct CSimpleMap
 	{
-		internal struct at
+		internal struct Slot
 		{
 		}
 	}
 
-	internal struct aw
+	internal struct ArrayBuffer
 	{
 	}
 
-	internal struct ax
+	internal struct TextBuffer
 	{
 	}
 
@@ -52,23 +52,23 @@ namespace ATL
 	{
 	}
 
-	internal struct bb
+	internal struct CharBuffer
 	{
 	}
 
-	internal struct bd
+	internal struct ByteBuffer
 	{
 	}
 
-	internal struct bq
+	internal struct CComObjectRootEx
 	{
 	}
 
-	internal struct br
+	internal struct CComObject
 	{
 	}
 
-	internal struct bs
+	internal struct NoopObject
 	{
 	}
 

@@ -4,7 +4,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	internal static class Progress
 	{
@@ -66,13 +66,13 @@ internal enum __enative_startup_state
 }
 
 // gcroot<ReportWorkerHS.IReportGate>: the GCHandle of the gate, as a pointer.
-internal unsafe struct bn
+internal unsafe struct GateHandle
 {
 	internal void* handle;
 }
 
 // gcroot<String>: the GCHandle of a message, as a pointer.
-internal unsafe struct ea
+internal unsafe struct MessageHandle
 {
 	internal void* handle;
 }
@@ -154,7 +154,7 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static void wi(b.LanguageSupport* languageSupport)
+	internal unsafe static void wi(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 	}
 

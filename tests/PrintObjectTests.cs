@@ -23,7 +23,7 @@ namespace HSPrintTests
         {
             if (print != IntPtr.Zero)
             {
-                Module1.ReleaseObject((ATL.br*)((byte*)print - 8));
+                Module1.ReleaseObject((ATL.CComObject*)((byte*)print - 8));
             }
         }
 
@@ -121,7 +121,7 @@ namespace HSPrintTests
         public void ReleaseObjectEndsInFinalRelease()
         {
             IntPtr released = print;
-            string[] lines = Samples.TraceOf(() => Module1.ReleaseObject((ATL.br*)((byte*)released - 8)));
+            string[] lines = Samples.TraceOf(() => Module1.ReleaseObject((ATL.CComObject*)((byte*)released - 8)));
             print = IntPtr.Zero;
 
             Assert.EndsWith("Entering FinalRelease", Assert.Single(lines));

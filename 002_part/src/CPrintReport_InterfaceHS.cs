@@ -20,7 +20,7 @@ internal partial class Module1
 		{
 			instance[index] = 0;
 		}
-		bn* gate = InitGateHandle((bn*)(instance + 44));
+		GateHandle* gate = InitGateHandle((GateHandle*)(instance + 44));
 		AssignGate(gate, new ReportWorkerHS.ReportGate());
 		*ppv = instance + 8;
 		return 0;
@@ -30,7 +30,7 @@ internal partial class Module1
 	internal unsafe static void uc(CPrintReport_InterfaceHS* t)
 	{
 		FinalRelease(t);
-		FreeGateHandle((bn*)((byte*)t + 44));
+		FreeGateHandle((GateHandle*)((byte*)t + 44));
 		Marshal.FreeHGlobal(new IntPtr(t));
 	}
 }

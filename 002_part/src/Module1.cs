@@ -11,22 +11,22 @@ internal partial class Module1
 	internal static int uninitializedFlag;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static b.Progress.State vtablesState;
+	internal static CrtImplementationDetails.Progress.State vtablesState;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static bool isDefaultDomain;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static b.Progress.State nativeState;
+	internal static CrtImplementationDetails.Progress.State nativeState;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static int initializedFlag;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static b.Progress.State perProcessState;
+	internal static CrtImplementationDetails.Progress.State perProcessState;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
-	internal static b.Progress.State perAppDomainState;
+	internal static CrtImplementationDetails.Progress.State perAppDomainState;
 
 	[System.Runtime.CompilerServices.FixedAddressValueType]
 	internal static uint __exit_list_size_app_domain;
@@ -492,7 +492,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static ATL.ap* InitCritSecLock(ATL.ap* t, ATL.CComCriticalSection* cs, [MarshalAs(UnmanagedType.U1)] bool bInitialLock)
+	internal unsafe static ATL.CComCritSecLock* InitCritSecLock(ATL.CComCritSecLock* t, ATL.CComCriticalSection* cs, [MarshalAs(UnmanagedType.U1)] bool bInitialLock)
 	{
 		*(ATL.CComCriticalSection**)t = cs;
 		*((byte*)t + 4) = 0;
@@ -504,7 +504,7 @@ internal partial class Module1
 		return t;
 	}
 
-	internal unsafe static void ReleaseCritSecLock(ATL.ap* t)
+	internal unsafe static void ReleaseCritSecLock(ATL.CComCritSecLock* t)
 	{
 		if (*((byte*)t + 4) != 0)
 		{
@@ -567,12 +567,12 @@ internal partial class Module1
 		return 0u;
 	}
 
-	internal unsafe static void DestroySimpleMap(ATL.ar* t)
+	internal unsafe static void DestroySimpleMap(ATL.CSimpleMap* t)
 	{
 		ClearSimpleMap(t);
 	}
 
-	internal unsafe static void ClearSimpleMap(ATL.ar* t)
+	internal unsafe static void ClearSimpleMap(ATL.CSimpleMap* t)
 	{
 		void* keys = *(void**)t;
 		if (keys != null)
@@ -660,7 +660,7 @@ internal partial class Module1
 		return 0 == memcpy_s((void*)dest, maxSize << 1, (void*)src, (uint)(length * 2 + 2));
 	}
 
-	internal unsafe static void FreeArrayBuffer(ATL.aw* t)
+	internal unsafe static void FreeArrayBuffer(ATL.ArrayBuffer* t)
 	{
 		DeleteArray(*(void**)t);
 		*(int*)t = 0;
@@ -670,9 +670,9 @@ internal partial class Module1
 	{
 	}
 
-	internal unsafe static int AddToSimpleMap(ATL.ar* t, char** key, char** val)
+	internal unsafe static int AddToSimpleMap(ATL.CSimpleMap* t, char** key, char** val)
 	{
-		ATL.ar* sizeField = (ATL.ar*)((byte*)t + 8);
+		ATL.CSimpleMap* sizeField = (ATL.CSimpleMap*)((byte*)t + 8);
 		// Keys and values grow by one 4-byte slot each. If the second reallocation fails, the keys
 		// array has already grown while the count stays the same, so the two arrays stay
 		// consistent by count.
@@ -682,7 +682,7 @@ internal partial class Module1
 			return 0;
 		}
 		*(char***)t = newKeys;
-		ATL.ar* valuesField = (ATL.ar*)((byte*)t + 4);
+		ATL.CSimpleMap* valuesField = (ATL.CSimpleMap*)((byte*)t + 4);
 		char** newValues = (char**)_recalloc(*(void**)valuesField, (uint)(*(int*)sizeField + 1), 4u);
 		if (newValues == null)
 		{
@@ -691,7 +691,7 @@ internal partial class Module1
 		*(char***)valuesField = newValues;
 		int count = *(int*)sizeField;
 		int offset = count * 4;
-		ATL.ar.at* keySlot = (ATL.ar.at*)(*(byte**)t + offset);
+		ATL.CSimpleMap.Slot* keySlot = (ATL.CSimpleMap.Slot*)(*(byte**)t + offset);
 		bool keyStored = false;
 		try
 		{
@@ -708,7 +708,7 @@ internal partial class Module1
 				PlacementDelete((void*)keySlot, (char**)(*(byte**)t + count * 4));
 			}
 		}
-		ATL.ar.at* valueSlot = (ATL.ar.at*)(*(byte**)valuesField + offset);
+		ATL.CSimpleMap.Slot* valueSlot = (ATL.CSimpleMap.Slot*)(*(byte**)valuesField + offset);
 		bool valueStored = false;
 		try
 		{
@@ -729,12 +729,12 @@ internal partial class Module1
 		return 1;
 	}
 
-	internal unsafe static void FreeTextBuffer(ATL.ax* t)
+	internal unsafe static void FreeTextBuffer(ATL.TextBuffer* t)
 	{
 		free(*(void**)t);
 	}
 
-	internal unsafe static void DestroyTextBuffer(ATL.ax* t)
+	internal unsafe static void DestroyTextBuffer(ATL.TextBuffer* t)
 	{
 		// A buffer that points at its own inline storage, 4 bytes in, was not taken from the heap
 		// and must not be freed.
@@ -744,7 +744,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AllocateTextBufferOnHeap(ATL.ax* t, uint nBytes)
+	internal unsafe static void AllocateTextBufferOnHeap(ATL.TextBuffer* t, uint nBytes)
 	{
 		char* buffer = (char*)malloc(nBytes);
 		if (buffer == null)
@@ -754,7 +754,7 @@ internal partial class Module1
 		*(char**)t = buffer;
 	}
 
-	internal unsafe static char* AllocateTextBuffer(ATL.ax* t, uint nElements)
+	internal unsafe static char* AllocateTextBuffer(ATL.TextBuffer* t, uint nElements)
 	{
 		// The size in bytes is checked for overflow; 2 bytes per character.
 		uint byteCount = MultiplyChecked(nElements, 2u);
@@ -833,7 +833,7 @@ internal partial class Module1
 		CoTaskMemFree(*(void**)((byte*)t + 8));
 	}
 
-	internal unsafe static char** GetSimpleMapValueAt(ATL.ar* t, int nIndex)
+	internal unsafe static char** GetSimpleMapValueAt(ATL.CSimpleMap* t, int nIndex)
 	{
 		char** result;
 		// An out-of-range index raises a non-continuable structured exception instead of returning
@@ -913,12 +913,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void FreeCharBuffer(ATL.bb* t)
+	internal unsafe static void FreeCharBuffer(ATL.CharBuffer* t)
 	{
 		free(*(void**)t);
 	}
 
-	internal unsafe static void DestroyCharBuffer(ATL.bb* t)
+	internal unsafe static void DestroyCharBuffer(ATL.CharBuffer* t)
 	{
 		if (*(byte**)t != (byte*)t + 4)
 		{
@@ -926,7 +926,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AllocateCharBufferOnHeap(ATL.bb* t, uint nBytes)
+	internal unsafe static void AllocateCharBufferOnHeap(ATL.CharBuffer* t, uint nBytes)
 	{
 		char* buffer = (char*)malloc(nBytes);
 		if (buffer == null)
@@ -936,7 +936,7 @@ internal partial class Module1
 		*(char**)t = buffer;
 	}
 
-	internal unsafe static char* AllocateCharBuffer(ATL.bb* t, uint nBytes)
+	internal unsafe static char* AllocateCharBuffer(ATL.CharBuffer* t, uint nBytes)
 	{
 		// Up to 256 bytes use the inline storage; larger sizes are taken from the heap.
 		if (nBytes > 256u)
@@ -986,12 +986,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void FreeByteBuffer(ATL.bd* t)
+	internal unsafe static void FreeByteBuffer(ATL.ByteBuffer* t)
 	{
 		free(*(void**)t);
 	}
 
-	internal unsafe static void DestroyByteBuffer(ATL.bd* t)
+	internal unsafe static void DestroyByteBuffer(ATL.ByteBuffer* t)
 	{
 		if (*(byte**)t != (byte*)t + 4)
 		{
@@ -999,7 +999,7 @@ internal partial class Module1
 		}
 	}
 
-	internal unsafe static void AllocateByteBufferOnHeap(ATL.bd* t, uint nBytes)
+	internal unsafe static void AllocateByteBufferOnHeap(ATL.ByteBuffer* t, uint nBytes)
 	{
 		byte* buffer = (byte*)malloc(nBytes);
 		if (buffer == null)
@@ -1009,7 +1009,7 @@ internal partial class Module1
 		*(byte**)t = buffer;
 	}
 
-	internal unsafe static byte* AllocateByteBuffer(ATL.bd* t, uint nBytes)
+	internal unsafe static byte* AllocateByteBuffer(ATL.ByteBuffer* t, uint nBytes)
 	{
 		// Same 256-byte rule as AllocateCharBuffer, for byte buffers.
 		if (nBytes > 256u)
@@ -1278,7 +1278,7 @@ internal partial class Module1
 	{
 		// FinalRelease reads the gate handle at offset 44, while the print methods read offset 36.
 		// The target is disposed only if it implements IDisposable.
-		bn* gate = (bn*)((byte*)t + 44);
+		GateHandle* gate = (GateHandle*)((byte*)t + 44);
 		DereferenceGate(gate).PrintToTrace("Entering FinalRelease");
 		IDisposable disposable = (object)GetGateTarget(gate) as IDisposable;
 		if (disposable != null)
@@ -1289,7 +1289,7 @@ internal partial class Module1
 
 	internal unsafe static int PrintMethod(CPrintReport_InterfaceHS* t, char* methodXML, char* instrConfigXML, _InstrPrintType printType, char** reportData)
 	{
-		bn* gate = (bn*)((byte*)t + 36);
+		GateHandle* gate = (GateHandle*)((byte*)t + 36);
 		DereferenceGate(gate).PrintToTrace(" BLABLABLA Entering PrintMethod");
 		string methodXml = new string(methodXML);
 		// The report is returned as a new BSTR that the COM caller must free. The input pointer
@@ -1302,7 +1302,7 @@ internal partial class Module1
 
 	internal unsafe static int PrintMethodParameters(CPrintReport_InterfaceHS* t, char* xmlMethodParameters, _InstrPrintType printType, char** reportData)
 	{
-		bn* gate = (bn*)((byte*)t + 36);
+		GateHandle* gate = (GateHandle*)((byte*)t + 36);
 		DereferenceGate(gate).PrintToTrace("Entering PrintMethodParameters");
 		DereferenceGate(gate).PrintToTrace("Leaving PrintMethodParameters");
 		// Logs entry and exit only. reportData is never written, and the call still reports
@@ -1312,7 +1312,7 @@ internal partial class Module1
 
 	internal unsafe static int PrintFunction(CPrintReport_InterfaceHS* t, char* functionXML, char* instrConfigXML, _InstrPrintType printType, char** reportData)
 	{
-		bn* gate = (bn*)((byte*)t + 36);
+		GateHandle* gate = (GateHandle*)((byte*)t + 36);
 		DereferenceGate(gate).PrintToTrace("Entering PrintFunction");
 		DereferenceGate(gate).PrintToTrace("Leaving PrintFunction");
 		return 0;
@@ -1320,7 +1320,7 @@ internal partial class Module1
 
 	internal unsafe static int PrintPostRunReport(CPrintReport_InterfaceHS* t, char* reportXML, _InstrPrintType printType, char** report)
 	{
-		bn* gate = (bn*)((byte*)t + 36);
+		GateHandle* gate = (GateHandle*)((byte*)t + 36);
 		DereferenceGate(gate).PrintToTrace("Entering PrintPostRunReport");
 		string reportXml = new string(reportXML);
 		System.IntPtr text = System.Runtime.InteropServices.Marshal.StringToBSTR(DereferenceGate(gate).GetPrintablePostRunReport(reportXml));
@@ -1331,7 +1331,7 @@ internal partial class Module1
 
 	internal unsafe static int PrintConfiguration(CPrintReport_InterfaceHS* t, char* configurationXML, char** configReport)
 	{
-		bn* gate = (bn*)((byte*)t + 36);
+		GateHandle* gate = (GateHandle*)((byte*)t + 36);
 		DereferenceGate(gate).PrintToTrace("Entering PrintConfiguration");
 		string configurationXml = new string(configurationXML);
 		System.IntPtr text = System.Runtime.InteropServices.Marshal.StringToBSTR(DereferenceGate(gate).GetPrintableConfiguration(configurationXml));
@@ -1347,7 +1347,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecuritySafeCritical]
-	internal unsafe static bn* InitGateHandle(bn* t)
+	internal unsafe static GateHandle* InitGateHandle(GateHandle* t)
 	{
 		// An empty GCHandle is created so the gate object can be set later. The handle must be
 		// freed with FreeGateHandle, or it leaks.
@@ -1358,7 +1358,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static void FreeGateHandle(bn* t)
+	internal unsafe static void FreeGateHandle(GateHandle* t)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1369,7 +1369,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal unsafe static bn* AssignGate(bn* t, ReportWorkerHS.IReportGate value)
+	internal unsafe static GateHandle* AssignGate(GateHandle* t, ReportWorkerHS.IReportGate value)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1378,7 +1378,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static ReportWorkerHS.IReportGate GetGateTarget(bn* t)
+	internal unsafe static ReportWorkerHS.IReportGate GetGateTarget(GateHandle* t)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1386,7 +1386,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static ReportWorkerHS.IReportGate DereferenceGate(bn* t)
+	internal unsafe static ReportWorkerHS.IReportGate DereferenceGate(GateHandle* t)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1408,7 +1408,7 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static int InitObjectCriticalSection(ATL.bq* t)
+	internal unsafe static int InitObjectCriticalSection(ATL.CComObjectRootEx* t)
 	{
 		// The critical section lives 28 bytes into the object, and its byte at offset 24 marks it
 		// as initialized. The marker is set only on success, so a failed init is never deleted.
@@ -1430,12 +1430,12 @@ internal partial class Module1
 		return result;
 	}
 
-	internal unsafe static void ReleaseObject(ATL.br* t)
+	internal unsafe static void ReleaseObject(ATL.CComObject* t)
 	{
 		uc((CPrintReport_InterfaceHS*)t);
 	}
 
-	internal unsafe static void ReleaseObjectNoop(ATL.bs* t)
+	internal unsafe static void ReleaseObjectNoop(ATL.NoopObject* t)
 	{
 	}
 
@@ -1482,22 +1482,22 @@ internal partial class Module1
 
 	internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException)
 	{
-		throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+		throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 	}
 
 	internal static void ThrowModuleLoadException(string errorMessage)
 	{
-		throw new b.ModuleLoadException(errorMessage);
+		throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
 	}
 
 	internal static void ThrowModuleLoadException(string errorMessage, System.Exception innerException)
 	{
-		throw new b.ModuleLoadException(errorMessage, innerException);
+		throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
 	}
 
 	internal static void AddUninitializeHandler(System.EventHandler handler)
 	{
-		b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+		CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 	}
 
 	[SecuritySafeCritical]
@@ -1549,36 +1549,36 @@ internal partial class Module1
 
 	internal static void ResetPerProcessState()
 	{
-		perProcessState = b.Progress.State.None;
+		perProcessState = CrtImplementationDetails.Progress.State.None;
 	}
 
 	internal static void ResetNativeState()
 	{
-		nativeState = b.Progress.State.None;
+		nativeState = CrtImplementationDetails.Progress.State.None;
 	}
 
 	internal static void ResetPerAppDomainState()
 	{
-		perAppDomainState = b.Progress.State.None;
+		perAppDomainState = CrtImplementationDetails.Progress.State.None;
 	}
 
 	internal static void ResetVtablesState()
 	{
-		vtablesState = b.Progress.State.None;
+		vtablesState = CrtImplementationDetails.Progress.State.None;
 	}
 
 	[SecurityCritical]
-	internal unsafe static void InitializeDefaultDomain(b.LanguageSupport* t)
+	internal unsafe static void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* t)
 	{
-		AssignMessage((ea*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		AssignMessage((MessageHandle*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		vu();
 	}
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void RegisterUninitializer(b.LanguageSupport* t)
+	internal unsafe static void RegisterUninitializer(CrtImplementationDetails.LanguageSupport* t)
 	{
-		AssignMessage((ea*)t, "The C++ module failed to load during registration for the unload events.\n");
+		AssignMessage((MessageHandle*)t, "The C++ module failed to load during registration for the unload events.\n");
 		AddUninitializeHandler(new System.EventHandler(DomainUnload));
 	}
 
@@ -1628,7 +1628,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	[SecurityCritical]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Cleanup(b.LanguageSupport* t, System.Exception innerException)
+	internal unsafe static void Cleanup(CrtImplementationDetails.LanguageSupport* t, System.Exception innerException)
 	{
 		try
 		{
@@ -1650,22 +1650,22 @@ internal partial class Module1
 	}
 
 	[SecurityCritical]
-	internal unsafe static b.LanguageSupport* InitLanguageSupport(b.LanguageSupport* t)
+	internal unsafe static CrtImplementationDetails.LanguageSupport* InitLanguageSupport(CrtImplementationDetails.LanguageSupport* t)
 	{
-		InitMessageHandle((ea*)t);
+		InitMessageHandle((MessageHandle*)t);
 		return t;
 	}
 
 	[SecurityCritical]
-	internal unsafe static void FreeLanguageSupport(b.LanguageSupport* t)
+	internal unsafe static void FreeLanguageSupport(CrtImplementationDetails.LanguageSupport* t)
 	{
-		FreeMessageHandle((ea*)t);
+		FreeMessageHandle((MessageHandle*)t);
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void InitializeLanguageSupport(b.LanguageSupport* t)
+	internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* t)
 	{
 		bool referenceAdded = false;
 		// The empty try with the increment in finally keeps the increment from being cut off by a
@@ -1673,7 +1673,7 @@ internal partial class Module1
 		global::System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			AssignMessage((ea*)t, "The C++ module failed to load.\n");
+			AssignMessage((MessageHandle*)t, "The C++ module failed to load.\n");
 			global::System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -1695,13 +1695,13 @@ internal partial class Module1
 			}
 			// The message thrown is whichever stage message was assigned last, which tells which
 			// step of loading failed.
-			ThrowModuleLoadException(GetMessage((ea*)t), exception);
+			ThrowModuleLoadException(GetMessage((MessageHandle*)t), exception);
 		}
 	}
 
 	[SecuritySafeCritical]
 	[DebuggerStepThrough]
-	internal unsafe static ea* InitMessageHandle(ea* t)
+	internal unsafe static MessageHandle* InitMessageHandle(MessageHandle* t)
 	{
 		// Holds the current load-stage message, which is reassigned as each step starts so a
 		// failure names its stage.
@@ -1712,7 +1712,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static void FreeMessageHandle(ea* t)
+	internal unsafe static void FreeMessageHandle(MessageHandle* t)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1722,7 +1722,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[SecurityCritical]
-	internal unsafe static ea* AssignMessage(ea* t, string value)
+	internal unsafe static MessageHandle* AssignMessage(MessageHandle* t, string value)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1731,7 +1731,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal unsafe static string GetMessage(ea* t)
+	internal unsafe static string GetMessage(MessageHandle* t)
 	{
 		nint ptr = new System.IntPtr(*(void**)t);
 		System.Runtime.InteropServices.GCHandle gcHandle = (System.Runtime.InteropServices.GCHandle)ptr;
@@ -1984,7 +1984,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static System.ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	[SecurityCritical]

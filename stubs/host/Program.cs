@@ -42,7 +42,7 @@ internal static class Program
 		Console.WriteLine(new string(report));
 		Marshal.FreeBSTR(new IntPtr(report));
 		// The object starts 8 bytes before the print interface.
-		Module1.ReleaseObject((ATL.br*)((byte*)print - 8));
+		Module1.ReleaseObject((ATL.CComObject*)((byte*)print - 8));
 		return hr;
 	}
 }
