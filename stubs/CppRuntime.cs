@@ -80,24 +80,24 @@ internal unsafe struct MessageHandle
 internal partial class Module1
 {
 	// Load references, taken by InitializeLanguageSupport and dropped by DomainUnload and Cleanup.
-	internal static int nq;
+	internal static int loadReferenceCount;
 
 	// Whether the process-level and the per-domain start-up ran.
-	internal static bool nn;
+	internal static bool processInitialized;
 
-	internal static bool np;
+	internal static bool domainInitialized;
 
 	// Whether the module is initialized, and whether the native C runtime was started.
-	internal static bool no;
+	internal static bool moduleInitialized;
 
-	internal static bool nt;
+	internal static bool nativeStarted;
 
 	// The process exit list: its capacity in entries, and its encoded end and begin.
-	internal static uint nx;
+	internal static uint __exit_list_size_m;
 
-	internal unsafe static delegate*<void>* nz;
+	internal unsafe static delegate*<void>* __onexitend_m;
 
-	internal unsafe static delegate*<void>* ny;
+	internal unsafe static delegate*<void>* __onexitbegin_m;
 
 	// No DllMain reason is recorded under the CLR.
 	internal static uint __native_dllmain_reason = uint.MaxValue;
@@ -105,60 +105,60 @@ internal partial class Module1
 	internal static __enative_startup_state __native_startup_state;
 
 	// The ATL module whose registry script UpdateRegistry runs.
-	internal unsafe static void* fs;
+	internal unsafe static void* atlModule;
 
 	// Throws the failure HRESULT, as AtlThrow does.
-	internal static void qy(int hr)
+	internal static void AtlThrow(int hr)
 	{
 		throw new COMException(null, hr);
 	}
 
 	// Clears the registrar's replacements; the stand-in registrar holds none.
-	internal unsafe static int ph(ATL.CExpansionVector* replacements)
+	internal unsafe static int ClearExpansionVector(ATL.CExpansionVector* replacements)
 	{
 		return 0;
 	}
 
 	// Runs the module's registry script: there is no COM registry here, so it answers E_NOTIMPL.
-	internal unsafe static int rt(void* module, uint resourceId, int register, int replacements)
+	internal unsafe static int UpdateRegistryFromResource(void* module, uint resourceId, int register, int replacements)
 	{
 		return -2147467263;
 	}
 
 	// Creation inside an outer object: the print object is not aggregatable (CLASS_E_NOAGGREGATION).
-	internal unsafe static int tn(void* outer, _GUID* riid, void** ppv)
+	internal unsafe static int CreateAggregatedPrintObject(void* outer, _GUID* riid, void** ppv)
 	{
 		*ppv = null;
 		return -2147221232;
 	}
 
 	// The exit handler that RegisterExitHandler registers: no native globals to destroy.
-	internal static void ve()
+	internal static void ExitHandler()
 	{
 	}
 
 	// Whether native process-level or per-domain start-up is wanted: under the CLR it is not.
-	internal static bool vp()
+	internal static bool NeedsProcessInitialization()
 	{
 		return false;
 	}
 
-	internal static bool vq()
+	internal static bool NeedsDomainInitialization()
 	{
 		return false;
 	}
 
 	// The start-up stages of InitializeDefaultDomain and InitializeLanguageSupport, and the final
 	// teardown.
-	internal static void vu()
+	internal static void RunDefaultDomainInitialization()
 	{
 	}
 
-	internal unsafe static void wi(CrtImplementationDetails.LanguageSupport* languageSupport)
+	internal unsafe static void RunInitializationStages(CrtImplementationDetails.LanguageSupport* languageSupport)
 	{
 	}
 
-	internal static void wl()
+	internal static void RunFinalTeardown()
 	{
 	}
 
@@ -173,20 +173,20 @@ internal partial class Module1
 
 	// Keeps the lock object in a new GCHandle whose pointer GetLockHandle reads; SetLockObject
 	// clears the old pointer first.
-	internal unsafe static void wy(object value)
+	internal unsafe static void AllocateLockHandle(object value)
 	{
 		lockHandlePointer = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
 	}
 
 	// The lock object, or null when there is none.
-	internal static object wz()
+	internal static object GetLockObject()
 	{
 		object handle = GetLockHandle();
 		return handle == null ? null : ((GCHandle)handle).Target;
 	}
 
 	// Frees the lock object's handle.
-	internal unsafe static void xa()
+	internal unsafe static void FreeLockHandle()
 	{
 		object handle = GetLockHandle();
 		if (handle != null)
@@ -199,9 +199,9 @@ internal partial class Module1
 	// Adds func to the process exit list.
 	internal unsafe static int _atexit_m(delegate*<void> func)
 	{
-		fixed (uint* size = &nx)
-		fixed (delegate*<void>** end = &nz)
-		fixed (delegate*<void>** begin = &ny)
+		fixed (uint* size = &__exit_list_size_m)
+		fixed (delegate*<void>** end = &__onexitend_m)
+		fixed (delegate*<void>** begin = &__onexitbegin_m)
 		{
 			return _atexit_helper(func, size, end, begin);
 		}

@@ -13,7 +13,7 @@ internal partial class Module1
 {
 	// Creates the print object with no outer object: sets up its gate handle, gives it a new
 	// ReportGate as its FinalConstruct would, and hands back its print interface.
-	internal unsafe static int tm(void* pv, _GUID* riid, void** ppv)
+	internal unsafe static int CreatePrintObject(void* pv, _GUID* riid, void** ppv)
 	{
 		byte* instance = (byte*)Marshal.AllocHGlobal(sizeof(CPrintReport_InterfaceHS)).ToPointer();
 		for (int index = 0; index < sizeof(CPrintReport_InterfaceHS); index++)
@@ -27,7 +27,7 @@ internal partial class Module1
 	}
 
 	// Releases the print object from its start: FinalRelease, then its gate handle and its memory.
-	internal unsafe static void uc(CPrintReport_InterfaceHS* t)
+	internal unsafe static void DeletePrintObject(CPrintReport_InterfaceHS* t)
 	{
 		FinalRelease(t);
 		FreeGateHandle((GateHandle*)((byte*)t + 44));

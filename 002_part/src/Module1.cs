@@ -591,7 +591,7 @@ internal partial class Module1
 
 	internal unsafe static int ClearReplacements(ATL.CRegObject* t)
 	{
-		return ph((ATL.CExpansionVector*)((byte*)t + 4));
+		return ClearExpansionVector((ATL.CExpansionVector*)((byte*)t + 4));
 	}
 
 	internal unsafe static void CopyEscapingQuotes(char* lpDest, uint destSizeInChars, char* lp)
@@ -749,7 +749,7 @@ internal partial class Module1
 		char* buffer = (char*)malloc(nBytes);
 		if (buffer == null)
 		{
-			qy(-2147024882);
+			AtlThrow(-2147024882);
 		}
 		*(char**)t = buffer;
 	}
@@ -759,7 +759,7 @@ internal partial class Module1
 		// The size in bytes is checked for overflow; 2 bytes per character.
 		uint byteCount = MultiplyChecked(nElements, 2u);
 		// Up to 1024 bytes (512 characters) use the inline storage. Larger sizes go to the heap,
-		// and a failed allocation is reported through qy with E_OUTOFMEMORY.
+		// and a failed allocation is reported through AtlThrow with E_OUTOFMEMORY.
 		if (byteCount > 1024u)
 		{
 			AllocateTextBufferOnHeap(t, byteCount);
@@ -931,7 +931,7 @@ internal partial class Module1
 		char* buffer = (char*)malloc(nBytes);
 		if (buffer == null)
 		{
-			qy(-2147024882);
+			AtlThrow(-2147024882);
 		}
 		*(char**)t = buffer;
 	}
@@ -1004,7 +1004,7 @@ internal partial class Module1
 		byte* buffer = (byte*)malloc(nBytes);
 		if (buffer == null)
 		{
-			qy(-2147024882);
+			AtlThrow(-2147024882);
 		}
 		*(byte**)t = buffer;
 	}
@@ -1025,7 +1025,7 @@ internal partial class Module1
 
 	internal static uint MultiplyChecked(uint tLeft, uint tRight)
 	{
-		// Overflow is reported through qy, and 0 is returned if qy comes back.
+		// Overflow is reported through AtlThrow, and 0 is returned if AtlThrow comes back.
 		ulong product = (ulong)tLeft * (ulong)tRight;
 		uint result;
 		if (product <= 4294967295u)
@@ -1034,7 +1034,7 @@ internal partial class Module1
 		}
 		else
 		{
-			qy(-2147024362);
+			AtlThrow(-2147024362);
 			result = 0u;
 		}
 		return result;
@@ -1075,15 +1075,15 @@ internal partial class Module1
 		case 80:
 			return nError;
 		case 12:
-			qy(-2147024882);
-			qy(-2147024809);
+			AtlThrow(-2147024882);
+			AtlThrow(-2147024809);
 			return nError;
 		case 22:
 		case 34:
-			qy(-2147024809);
+			AtlThrow(-2147024809);
 			return nError;
 		default:
-			qy(-2147467259);
+			AtlThrow(-2147467259);
 			return 0;
 		}
 	}
@@ -1165,7 +1165,7 @@ internal partial class Module1
 
 	internal unsafe static int UpdateRegistry(int bRegister)
 	{
-		return rt(fs, 107u, bRegister, 0);
+		return UpdateRegistryFromResource(atlModule, 107u, bRegister, 0);
 	}
 
 	internal unsafe static int Connect(CPrintReport_InterfaceHS* t, char* configurationName, int desiredOptions)
@@ -1396,14 +1396,15 @@ internal partial class Module1
 	internal unsafe static int CreateInstanceDispatch(void* pv, _GUID* riid, void** ppv)
 	{
 		int result;
-		// A null pv sends the call to tm with null, and any other value to tn.
+		// A null pv sends the call to CreatePrintObject with null, and any other value to
+		// CreateAggregatedPrintObject.
 		if (pv == null)
 		{
-			result = tm(null, riid, ppv);
+			result = CreatePrintObject(null, riid, ppv);
 		}
 		else
 		{
-			result = tn(pv, riid, ppv);
+			result = CreateAggregatedPrintObject(pv, riid, ppv);
 		}
 		return result;
 	}
@@ -1432,7 +1433,7 @@ internal partial class Module1
 
 	internal unsafe static void ReleaseObject(ATL.CComObject* t)
 	{
-		uc((CPrintReport_InterfaceHS*)t);
+		DeletePrintObject((CPrintReport_InterfaceHS*)t);
 	}
 
 	internal unsafe static void ReleaseObjectNoop(ATL.NoopObject* t)
@@ -1465,7 +1466,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterExitHandler()
 	{
-		_atexit_m(&ve);
+		_atexit_m(&ExitHandler);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1523,13 +1524,13 @@ internal partial class Module1
 	{
 		// Initialization is needed when process-level setup has not run, or when per-domain setup
 		// has not run and native startup is still uninitialized.
-		return (vp() && !nn) || (vq() && !np && __native_startup_state == __enative_startup_state.__uninitialized);
+		return (NeedsProcessInitialization() && !processInitialized) || (NeedsDomainInitialization() && !domainInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool GetInitializationFlag()
 	{
-		return no;
+		return moduleInitialized;
 	}
 
 	internal static void ResetInitializedFlag()
@@ -1571,7 +1572,7 @@ internal partial class Module1
 	internal unsafe static void InitializeDefaultDomain(CrtImplementationDetails.LanguageSupport* t)
 	{
 		AssignMessage((MessageHandle*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		vu();
+		RunDefaultDomainInitialization();
 	}
 
 	[DebuggerStepThrough]
@@ -1593,15 +1594,15 @@ internal partial class Module1
 	{
 		_exit_callback();
 		// Resets the startup flags so a later load in the same process can initialize again; the
-		// native C runtime exit runs only if nt says it was started.
-		nn = false;
-		if (nt)
+		// native C runtime exit runs only if nativeStarted says it was started.
+		processInitialized = false;
+		if (nativeStarted)
 		{
 			_cexit();
 			__native_startup_state = __enative_startup_state.__uninitialized;
-			nt = false;
+			nativeStarted = false;
 		}
-		np = false;
+		domainInitialized = false;
 		return 0;
 	}
 
@@ -1616,11 +1617,11 @@ internal partial class Module1
 		{
 			// Decrements the shared reference count before running callbacks; only the caller that
 			// brings it to zero runs the final process-level teardown.
-			bool lastReference = System.Threading.Interlocked.Decrement(ref nq) == 0;
+			bool lastReference = System.Threading.Interlocked.Decrement(ref loadReferenceCount) == 0;
 			RunAppExitCallbacks();
 			if (lastReference)
 			{
-				wl();
+				RunFinalTeardown();
 			}
 		}
 	}
@@ -1634,11 +1635,11 @@ internal partial class Module1
 		{
 			// Mirrors DomainUnload so a failed load releases the reference it took; the final
 			// teardown runs only when this was the last reference.
-			bool lastReference = System.Threading.Interlocked.Decrement(ref nq) == 0;
+			bool lastReference = System.Threading.Interlocked.Decrement(ref loadReferenceCount) == 0;
 			RunAppExitCallbacks();
 			if (lastReference)
 			{
-				wl();
+				RunFinalTeardown();
 			}
 		}
 		catch (System.Exception nestedException)
@@ -1680,10 +1681,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				System.Threading.Interlocked.Increment(ref nq);
+				System.Threading.Interlocked.Increment(ref loadReferenceCount);
 				referenceAdded = true;
 			}
-			wi(t);
+			RunInitializationStages(t);
 		}
 		catch (System.Exception exception)
 		{
@@ -1756,9 +1757,9 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static void SetLockObject(object value)
 	{
-		// The stored pointer is cleared before the new object is set through wy.
+		// The stored pointer is cleared before the new object is set through AllocateLockHandle.
 		lockHandlePointer = null;
-		wy(value);
+		AllocateLockHandle(value);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1766,7 +1767,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static bool IsLockInitialized()
 	{
-		return wz() != null;
+		return GetLockObject() != null;
 	}
 
 	[DebuggerStepThrough]
@@ -1790,7 +1791,7 @@ internal partial class Module1
 		lockReferenceCount--;
 		if (lockReferenceCount == 0)
 		{
-			xa();
+			FreeLockHandle();
 		}
 	}
 
@@ -1798,14 +1799,14 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void EnterLock()
 	{
-		System.Threading.Monitor.Enter(wz());
+		System.Threading.Monitor.Enter(GetLockObject());
 	}
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
 	internal static void ExitLock()
 	{
-		System.Threading.Monitor.Exit(wz());
+		System.Threading.Monitor.Exit(GetLockObject());
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1953,12 +1954,13 @@ internal partial class Module1
 		int result = 0;
 		if (InitializeLock() == locked)
 		{
-			// Starts with 128 bytes, which holds 32 four-byte entries; nx records that capacity.
+			// Starts with 128 bytes, which holds 32 four-byte entries; __exit_list_size_m records that
+			// capacity.
 			// Begin and end start equal, so the list is empty.
 			System.IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(128);
-			ny = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-			nz = ny;
-			nx = 32u;
+			__onexitbegin_m = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size_m = 32u;
 			result = 1;
 		}
 		return result;
