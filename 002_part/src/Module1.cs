@@ -657,7 +657,7 @@ internal partial class Module1
 		// The copy includes the terminator (length*2+2 bytes) into maxSize characters. It returns
 		// false when memcpy_s rejects a source that is too long. A null source gives length 0, but
 		// memcpy_s still gets a null pointer.
-		return 0 == memcpy_s((void*)dest, maxSize << 1, (void*)src, (uint)(length * 2 + 2));
+		return 0 == memcpy_s(dest, maxSize << 1, src, (uint)(length * 2 + 2));
 	}
 
 	internal unsafe static void FreeArrayBuffer(ATL.ArrayBuffer* t)
@@ -792,7 +792,7 @@ internal partial class Module1
 		// it exceeds 32 bits.
 		ulong total = (ulong)nCount * (ulong)nSize;
 		uint size;
-		if (total <= 4294967295u)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -856,7 +856,7 @@ internal partial class Module1
 		// untouched and null is returned.
 		ulong total = (ulong)nCount * (ulong)nSize;
 		uint size;
-		if (total <= 4294967295u)
+		if (total <= uint.MaxValue)
 		{
 			size = (uint)total;
 		}
@@ -1028,7 +1028,7 @@ internal partial class Module1
 		// Overflow is reported through AtlThrow, and 0 is returned if AtlThrow comes back.
 		ulong product = (ulong)tLeft * (ulong)tRight;
 		uint result;
-		if (product <= 4294967295u)
+		if (product <= uint.MaxValue)
 		{
 			result = (uint)product;
 		}
@@ -1052,11 +1052,11 @@ internal partial class Module1
 		}
 		else if ((uint)(ch - 'A') <= 5u)
 		{
-			result = (int)(byte)(ch - '7');
+			result = ch - '7';
 		}
 		else if ((uint)(ch - 'a') <= 5u)
 		{
-			result = (int)(byte)(ch - 'W');
+			result = ch - 'W';
 		}
 		else
 		{
@@ -1280,7 +1280,7 @@ internal partial class Module1
 		// The target is disposed only if it implements IDisposable.
 		GateHandle* gate = (GateHandle*)((byte*)t + 44);
 		DereferenceGate(gate).PrintToTrace("Entering FinalRelease");
-		IDisposable disposable = (object)GetGateTarget(gate) as IDisposable;
+		IDisposable disposable = GetGateTarget(gate) as IDisposable;
 		if (disposable != null)
 		{
 			disposable.Dispose();
@@ -1748,7 +1748,7 @@ internal partial class Module1
 		if (lockHandlePointer != null)
 		{
 			nint value = new System.IntPtr(lockHandlePointer);
-			return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(value);
+			return System.Runtime.InteropServices.GCHandle.FromIntPtr(value);
 		}
 		return null;
 	}
@@ -1858,13 +1858,12 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
 	{
-		bool locked = true;
 		delegate*<void> registered = null;
 		if (func == null)
 		{
 			return -1;
 		}
-		if (TryEnterLock() == locked)
+		if (TryEnterLock())
 		{
 			try
 			{
@@ -1950,9 +1949,8 @@ internal partial class Module1
 	[SecurityCritical]
 	internal unsafe static int _initatexit_m()
 	{
-		bool locked = true;
 		int result = 0;
-		if (InitializeLock() == locked)
+		if (InitializeLock())
 		{
 			// Starts with 128 bytes, which holds 32 four-byte entries; __exit_list_size_m records that
 			// capacity.
@@ -1970,8 +1968,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool locked = true;
-		if (InitializeLock() == locked)
+		if (InitializeLock())
 		{
 			// Same start as _initatexit_m: 32 entries in 128 bytes, empty, stored encoded. It
 			// returns 1 even if the lock could not be initialized.
