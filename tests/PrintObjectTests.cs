@@ -6,7 +6,8 @@ using Xunit;
 namespace HSPrintTests
 {
     /// <summary>
-    /// The COM print object of 002_part, as the data system gets it from CreateInstanceDispatch.
+    /// The COM print object of PrintReport_InterfaceHS, as the data system gets it from
+    /// CreateInstanceDispatch.
     /// </summary>
     public unsafe class PrintObjectTests : IDisposable
     {

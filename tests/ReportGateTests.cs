@@ -6,7 +6,7 @@ using Xunit;
 namespace HSPrintTests
 {
     /// <summary>
-    /// One test a job, through IReportGate as 002_part calls it.
+    /// One test a job, through IReportGate as PrintReport_InterfaceHS calls it.
     /// </summary>
     public class ReportGateTests
     {
